@@ -1,0 +1,77 @@
+using System;
+using MarcTron.Plugin;
+using RaldeTro.Controls;
+using RaldeTro.Models;
+using RaldeTro.Views;
+using Xamarin.Forms;
+
+namespace RaldeTro
+{
+    public partial class AppShell : Shell
+    {
+        public AppShell()
+        {
+            InitializeComponent();
+
+            myshell.Items.Clear();
+
+            FlyoutItemIconFont new_itemflyout = new FlyoutItemIconFont();
+            MenuItem itemmenu;
+
+            foreach (Menus menuapp in App._menus_app)
+            {
+                Type type_page = System.Type.GetType(string.Format("RaldeTro.Views.{0}", menuapp.Pagina));
+                Page new_page = Activator.CreateInstance(type_page) as Page;
+
+                string glyphCodeToChar = menuapp.Icono;
+                string convertHexToChar = string.Concat((char)Convert.ToInt32(glyphCodeToChar, 16));
+
+                FlyoutItemIconFont New_FlyoutItemIconFont = new FlyoutItemIconFont
+                {
+                    Title = menuapp.Label,
+                    IconGlyph = convertHexToChar,
+                    Items =
+                        {
+                            new ShellContent
+                            {
+                                Route = menuapp.Label,
+                                ContentTemplate = new DataTemplate(() => new_page)
+                            }
+                        }
+                };
+
+                new_itemflyout = New_FlyoutItemIconFont;
+
+                myshell.Items.Add(new_itemflyout);
+            }
+
+            
+            itemmenu = new MenuItem();
+            itemmenu.Text = "Salir";
+            itemmenu.IconImageSource = new FontImageSource { FontFamily = "FontAwesome", Glyph = "\uf52b", Color=Color.FromHex(App._color_primario), Size=60 };
+            itemmenu.Clicked += (sender, e) => {
+                showAdsToClose();
+            };
+
+            myshell.Items.Add(itemmenu);
+        }
+
+        protected override void OnAppearing()
+        {
+            myshell.Items.Clear();
+        }
+
+        public void showAdsToClose()
+        {
+            CrossMTAdmob.Current.LoadInterstitial(App._admob_intersticial);
+
+            CrossMTAdmob.Current.OnInterstitialLoaded += (object s, EventArgs args) => {
+                CrossMTAdmob.Current.ShowInterstitial();
+            };
+
+            CrossMTAdmob.Current.OnInterstitialClosed += (object s, EventArgs args) => {
+                DependencyService.Get<ICloseApplication>().Close();
+            };
+        }
+    }
+}
