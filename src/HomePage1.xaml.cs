@@ -97,7 +97,7 @@ namespace RaldeTro.Views
 
         public async void GetNewsContent(string radio)
         {
-            string apiUrl = "https://portal.radio-news.example/api/mobile/getNewsContent?radio=" + radio;
+            string apiUrl = App._apiUrl + "/api/mobile/getNewsContent?radio=" + radio;
 
             HttpStatusCode statusCode;
             var request = new HttpRequestMessage(HttpMethod.Get, apiUrl);

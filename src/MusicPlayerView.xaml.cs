@@ -106,7 +106,7 @@ namespace RaldeTro.Views
         {
             try
             {
-                string _url = "https://portal.radio-stream.example/api/mobile/metaData?radio="+ App._radioId;
+                string _url = App._apiUrl + "/api/mobile/metaData?radio="+ App._radioId;
                 System.Net.Http.HttpResponseMessage result;
                 using (var client = new System.Net.Http.HttpClient())
                 {

@@ -80,7 +80,7 @@ namespace RaldeTro.Views
                 counterPageNews = counterPageNews + 1;
 
                 HttpResponseMessage responseMessage;
-                string apiServicesURLMoreNews = "https://portal.radio-news.example/api/mobile/getMoreNews?radio=" + App._radioId + "&category=" + category + "&page=" + counterPageNews;
+                string apiServicesURLMoreNews = App._apiUrl + "/api/mobile/getMoreNews?radio=" + App._radioId + "&category=" + category + "&page=" + counterPageNews;
 
                 using (var httpClient = new HttpClient())
                 {

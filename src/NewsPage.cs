@@ -76,7 +76,7 @@ namespace RaldeTro.Views
         public async void GetNewsContent(string radio)
         {
             //GET REQUEST
-            string url = "https://api.newsfeed.example/api/mobile/getNewsContent?radio=" + radio;
+            string url = App._apiUrl + "/api/mobile/getNewsContent?radio=" + radio;
 
             HttpResponseMessage response;
             // The response is read after the client is disposed; only the already-received content
@@ -177,7 +177,7 @@ namespace RaldeTro.Views
                 counterPageNews++;
 
                 //GET REQUEST
-                string url = "https://api.newsfeed.example/api/mobile/getMoreNews?radio=" + App._radioId + "&category=&page=" + counterPageNews.ToString();
+                string url = App._apiUrl + "/api/mobile/getMoreNews?radio=" + App._radioId + "&category=&page=" + counterPageNews.ToString();
 
                 HttpResponseMessage response;
                 using (var client = new HttpClient())

@@ -1,0 +1,8 @@
+namespace RaldeTro.Models
+{
+    public class Categories
+    {
+        public string Id { get; set; }
+        public string Categoria { get; set; }
+    }
+}
