@@ -48,7 +48,7 @@ namespace Phone
             CrossFirebasePushNotification.Current = new FirebasePushNotificationManager();
             Xamarin.Essentials.Platform.Init(typeof(App).Assembly);
 
-            Api = new RadioApiServer(dataFile ?? Path.Combine(AppContext.BaseDirectory, "radio-data.json"), App._ApiKey);
+            Api = new RadioApiServer(dataFile ?? Path.Combine(AppContext.BaseDirectory, "radio-data.json"));
             App._apiUrl = Api.BaseUrl;
             App = new App();
             Show();

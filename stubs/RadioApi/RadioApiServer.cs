@@ -1,5 +1,6 @@
 // Stand-in for the radio's web API (the real server can't be had here): a small working server on
-// 127.0.0.1 that serves radio-data.json, re-read on each request, in the JSON shapes the app parses.
+// 127.0.0.1 that serves radio-data.json (the radio's API key, news, categories and the song
+// now playing), re-read on each request, in the JSON shapes the app parses.
 using System;
 using System.IO;
 using System.Linq;
@@ -17,12 +18,10 @@ namespace RadioApi
 
         readonly HttpListener _listener = new HttpListener();
         readonly string _dataFile;
-        readonly string _apiKey;
 
-        public RadioApiServer(string dataFile, string apiKey, int port = 0)
+        public RadioApiServer(string dataFile, int port = 0)
         {
             _dataFile = dataFile;
-            _apiKey = apiKey;
             if (port == 0)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -56,10 +55,10 @@ namespace RadioApi
 
         (int, JObject) Answer(HttpListenerRequest request)
         {
-            if (request.Headers["X-API-KEY"] != _apiKey)
+            var data = JObject.Parse(File.ReadAllText(_dataFile));
+            if (request.Headers["X-API-KEY"] != (string)data["apiKey"])
                 return (401, Refuse("API key inválida"));
 
-            var data = JObject.Parse(File.ReadAllText(_dataFile));
             var query = request.QueryString;
             switch (request.Url.AbsolutePath)
             {
