@@ -133,8 +133,8 @@ namespace RaldeTro.Views
                     JObject.Parse(metaData.ToString()).TryGetValue("artist", out var metaArtist);
                     JObject.Parse(metaData.ToString()).TryGetValue("title", out var metaTitle);
                     JObject.Parse(metaData.ToString()).TryGetValue("albumImage", out var albumImage);
-                    songName.Text = metaArtist.ToString();
-                    artistName.Text = metaTitle.ToString();
+                    songName.Text = metaTitle.ToString();
+                    artistName.Text = metaArtist.ToString();
                     songImage.Source = albumImage.ToString();
 
                     // The labels are set before the queue item. So if the queue has no current

@@ -31,7 +31,7 @@ namespace RaldeTro.Tests
             Console.SetOut(_output);
         }
 
-        protected PhoneHost Start() => Phone = PhoneHost.Start();
+        protected PhoneHost Start(string dataFile = null) => Phone = PhoneHost.Start(dataFile);
 
         /// <summary>What the phone printed since the last call.</summary>
         protected string Output()
