@@ -12,10 +12,11 @@ Console.WriteLine("Órdenes: ver | menu | tocar TEXTO | elegir OPCIÓN | abrir M
 var lines = new BlockingCollection<string>();
 new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 var clock = Stopwatch.StartNew();
+var waited = TimeSpan.Zero;
 while (!host.Closed && !lines.IsCompleted)
 {
-    // Time goes by on the phone as it does here.
-    host.Loop.Advance(clock.Elapsed - host.Loop.Clock);
+    // Time goes by on the phone as it does here, and as "esperar" says.
+    host.Loop.Advance(clock.Elapsed + waited - host.Loop.Clock);
     if (!lines.TryTake(out var line, 200))
         continue;
     var (command, argument) = line.IndexOf(' ') is var i && i > 0 ? (line[..i], line[(i + 1)..].Trim()) : (line.Trim(), "");
@@ -29,7 +30,10 @@ while (!host.Closed && !lines.IsCompleted)
             case "elegir": host.Pick(argument); break;
             case "abrir": host.OpenFlyoutItem(argument); break;
             case "atras": host.Back(); break;
-            case "esperar": host.Advance(TimeSpan.FromSeconds(double.Parse(argument))); break;
+            case "esperar":
+                waited += TimeSpan.FromSeconds(double.Parse(argument));
+                host.Advance(clock.Elapsed + waited - host.Loop.Clock);
+                break;
             case "notificacion": host.OpenNotification(argument); break;
             case "fin": return;
             default: Console.WriteLine("¿" + line + "?"); continue;

@@ -100,8 +100,9 @@ namespace Phone
                         Add(depth, Show(label.Text), tap);
                     break;
                 case Button button:
-                    Add(depth, "[ " + button.Text + " ]" + (button.IsEnabled ? "" : " (desactivado)"),
-                        button.IsEnabled ? () => ((IButtonController)button).SendClicked() : (Action)null);
+                    if (!string.IsNullOrEmpty(button.Text))
+                        Add(depth, "[ " + button.Text + " ]" + (button.IsEnabled ? "" : " (desactivado)"),
+                            button.IsEnabled ? () => ((IButtonController)button).SendClicked() : (Action)null);
                     break;
                 case Image image:
                     if (image.Source != null)
