@@ -13,10 +13,11 @@ var lines = new BlockingCollection<string>();
 new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 var clock = Stopwatch.StartNew();
 var waited = TimeSpan.Zero;
+TimeSpan Lag() => clock.Elapsed + waited - host.Loop.Clock;
 while (!host.Closed && !lines.IsCompleted)
 {
     // Time goes by on the phone as it does here, and as "esperar" says.
-    host.Loop.Advance(clock.Elapsed + waited - host.Loop.Clock);
+    host.Loop.Advance(Lag());
     if (!lines.TryTake(out var line, 200))
         continue;
     var (command, argument) = line.IndexOf(' ') is var i && i > 0 ? (line[..i], line[(i + 1)..].Trim()) : (line.Trim(), "");
@@ -32,7 +33,7 @@ while (!host.Closed && !lines.IsCompleted)
             case "atras": host.Back(); break;
             case "esperar":
                 waited += TimeSpan.FromSeconds(double.Parse(argument));
-                host.Advance(clock.Elapsed + waited - host.Loop.Clock);
+                host.Advance(Lag());
                 break;
             case "notificacion": host.OpenNotification(argument); break;
             case "fin": return;

@@ -2,7 +2,6 @@
 // list and carousel items as their templates show them) and finds what a touch lands on.
 // FontAwesome glyphs show as their code, {f04b}; images as their source.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
