@@ -36,6 +36,8 @@ namespace RaldeTro.Views
                 }
             };
 
+            Validar_estado_player();
+
             //Actualizar metedata de la canción cada 30 segundos
             Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(30), () =>
             {

@@ -20,6 +20,9 @@ namespace RaldeTro.Tests
             Assert.Contains("{f04c}  *", phone.Render());
             phone.OpenFlyoutItem("Radio");
             Assert.Contains("{f04c}  *", phone.Render());
+            phone.OpenFlyoutItem("Noticias");
+            phone.Tap("Deportes");
+            Assert.Contains("{f04c}  *", phone.Render());
             phone.Tap("{f04c}");
 
             Assert.Equal(MediaPlayerState.Paused, CrossMediaManager.Current.State);
