@@ -35,11 +35,16 @@ namespace Phone
         {
             Begin(shell);
             Walk((Element)shell.FlyoutHeader, 0, null);
-            foreach (var element in ((IShellController)shell).GenerateFlyoutGrouping().SelectMany(g => g))
-                Add(0, "> " + Glyph(element) + Show(((BaseShellItem)element).Title), () => ((IShellController)shell).OnFlyoutItemSelected(element));
+            foreach (var element in FlyoutElements(shell))
+                Add(0, "> " + Glyph(element) + Show(((BaseShellItem)element).Title), Select(shell, element));
             Walk((Element)shell.FlyoutFooter, 0, null);
             return _text.ToString();
         }
+
+        static IEnumerable<Element> FlyoutElements(Shell shell) =>
+            ((IShellController)shell).GenerateFlyoutGrouping().SelectMany(g => g);
+
+        static Action Select(Shell shell, Element element) => () => ((IShellController)shell).OnFlyoutItemSelected(element);
 
         static string Glyph(Element element) => element switch
         {
@@ -66,10 +71,10 @@ namespace Phone
 
         public Action FlyoutItem(Shell shell, string title)
         {
-            var element = ((IShellController)shell).GenerateFlyoutGrouping().SelectMany(g => g)
+            var element = FlyoutElements(shell)
                 .FirstOrDefault(e => string.Equals(((BaseShellItem)e).Title, title, StringComparison.OrdinalIgnoreCase))
                 ?? throw new ArgumentException("no está en el menú: " + title);
-            return () => ((IShellController)shell).OnFlyoutItemSelected(element);
+            return Select(shell, element);
         }
 
         void Begin(Page page)
