@@ -207,12 +207,11 @@ namespace RaldeTro.Views
                                 {
                                     var facebookUser = App._facebook.Replace("https://www.facebook.com/", "");
                                     var url = "https://www.messenger.com/t/" + facebookUser;
-                                    // Any failure here is swallowed without an alert, unlike the
-                                    // phone and e-mail tiles.
                                     await Launcher.OpenAsync(url);
                                 }
                                 catch (Exception)
                                 {
+                                    DependencyService.Get<IMessage>().LongAlert("Error");
                                 }
                         })
                     }
@@ -261,6 +260,7 @@ namespace RaldeTro.Views
                                 }
                                 catch (Exception)
                                 {
+                                    DependencyService.Get<IMessage>().LongAlert("Error");
                                 }
                         })
                     }
@@ -304,12 +304,12 @@ namespace RaldeTro.Views
                                     // The greeting text is already percent-encoded, while
                                     // App._whatsapp and App._titulo_app are appended as they are.
                                     // A string that doesn't form a valid URI makes the Uri
-                                    // constructor throw, and the catch swallows that without an
-                                    // alert.
+                                    // constructor throw, and the catch shows an alert.
                                     await Launcher.OpenAsync(new Uri("https://api.whatsapp.com/send?phone=" + App._whatsapp + "&text=Hola%20amigos%20de%20" + App._titulo_app + "!%20Me%20gustar%C3%ADa%20obtener%20informaci%C3%B3n%20sobre%20..."));
                                 }
                                 catch (Exception)
                                 {
+                                    DependencyService.Get<IMessage>().LongAlert("Error");
                                 }
                         })
                     }

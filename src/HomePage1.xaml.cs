@@ -102,84 +102,94 @@ namespace RaldeTro.Views
             HttpStatusCode statusCode;
             var request = new HttpRequestMessage(HttpMethod.Get, apiUrl);
 
-            using (var httpClient = new HttpClient())
+            try
             {
-                httpClient.DefaultRequestHeaders.Add("X-API-KEY", App._ApiKey);
-                request = new HttpRequestMessage(HttpMethod.Get, apiUrl);
-                var response = await httpClient.SendAsync(request);
-
-                statusCode = response.StatusCode;
-                var supString = response.Content.ReadAsStringAsync().Result;
-                JToken status;
-                JObject.Parse(supString).TryGetValue("status", out status);
-                JToken message;
-                JObject.Parse(supString).TryGetValue("message", out message);
-
-                // Success needs both HTTP 200 and a JSON "status" of true. JToken renders a
-                // boolean true as "True".
-                if (statusCode.ToString() == "OK" && status.ToString() == "True")
+                using (var httpClient = new HttpClient())
                 {
-                    JToken data;
-                    JObject.Parse(supString).TryGetValue("data", out data);
+                    httpClient.DefaultRequestHeaders.Add("X-API-KEY", App._ApiKey);
+                    request = new HttpRequestMessage(HttpMethod.Get, apiUrl);
+                    var response = await httpClient.SendAsync(request);
 
-                    JToken stuff;
-                    JObject.Parse(data.ToString()).TryGetValue("lastNews", out stuff);
+                    statusCode = response.StatusCode;
+                    var supString = response.Content.ReadAsStringAsync().Result;
+                    JToken status;
+                    JObject.Parse(supString).TryGetValue("status", out status);
+                    JToken message;
+                    JObject.Parse(supString).TryGetValue("message", out message);
 
-                    foreach (JObject obStuff in JArray.Parse(stuff.ToString()))
+                    // Success needs both HTTP 200 and a JSON "status" of true. JToken renders a
+                    // boolean true as "True".
+                    if (statusCode.ToString() == "OK" && status.ToString() == "True")
                     {
-                        JToken id;
-                        JObject.Parse(obStuff.ToString()).TryGetValue("id", out id);
-                        JToken date;
-                        JObject.Parse(obStuff.ToString()).TryGetValue("date", out date);
-                        JToken categories;
-                        JObject.Parse(obStuff.ToString()).TryGetValue("categories", out categories);
-                        JToken link;
-                        JObject.Parse(obStuff.ToString()).TryGetValue("link", out link);
-                        JToken title;
-                        JObject.Parse(obStuff.ToString()).TryGetValue("title", out title);
-                        JToken excerpt;
-                        JObject.Parse(obStuff.ToString()).TryGetValue("excerpt", out excerpt);
-                        JToken theImage;
-                        JObject.Parse(obStuff.ToString()).TryGetValue("image", out theImage);
-                        JToken theImage2;
-                        JObject.Parse(theImage.ToString()).TryGetValue("source_url", out theImage2);
+                        JToken data;
+                        JObject.Parse(supString).TryGetValue("data", out data);
 
+                        JToken stuff;
+                        JObject.Parse(data.ToString()).TryGetValue("lastNews", out stuff);
 
-                        var theDate = Convert.ToDateTime(date.ToString());
-                        // Spanish month name, then day and year. For example, 2021-03-05 becomes
-                        // "marzo 05, 2021".
-                        var newDate = theDate.ToString("MMMM", new CultureInfo("es-ES")) + theDate.ToString(" dd")
-                            + ", " + theDate.ToString("yyyy");
-
-                        // Category names are joined with " - ", including a trailing one. For
-                        // example, two categories A and B give "A - B - ".
-                        var newCats = "";
-                        foreach (JObject obCat in JArray.Parse(categories.ToString()))
+                        foreach (JObject obStuff in JArray.Parse(stuff.ToString()))
                         {
-                            JToken nameCat;
-                            JObject.Parse(obCat.ToString()).TryGetValue("name", out nameCat);
-                            newCats = newCats + nameCat.ToString() + " - ";
+                            JToken id;
+                            JObject.Parse(obStuff.ToString()).TryGetValue("id", out id);
+                            JToken date;
+                            JObject.Parse(obStuff.ToString()).TryGetValue("date", out date);
+                            JToken categories;
+                            JObject.Parse(obStuff.ToString()).TryGetValue("categories", out categories);
+                            JToken link;
+                            JObject.Parse(obStuff.ToString()).TryGetValue("link", out link);
+                            JToken title;
+                            JObject.Parse(obStuff.ToString()).TryGetValue("title", out title);
+                            JToken excerpt;
+                            JObject.Parse(obStuff.ToString()).TryGetValue("excerpt", out excerpt);
+                            JToken theImage;
+                            JObject.Parse(obStuff.ToString()).TryGetValue("image", out theImage);
+                            JToken theImage2;
+                            JObject.Parse(theImage.ToString()).TryGetValue("source_url", out theImage2);
+
+
+                            var theDate = Convert.ToDateTime(date.ToString());
+                            // Spanish month name, then day and year. For example, 2021-03-05 becomes
+                            // "marzo 05, 2021".
+                            var newDate = theDate.ToString("MMMM", new CultureInfo("es-ES")) + theDate.ToString(" dd")
+                                + ", " + theDate.ToString("yyyy");
+
+                            // Category names are joined with " - ", including a trailing one. For
+                            // example, two categories A and B give "A - B - ".
+                            var newCats = "";
+                            foreach (JObject obCat in JArray.Parse(categories.ToString()))
+                            {
+                                JToken nameCat;
+                                JObject.Parse(obCat.ToString()).TryGetValue("name", out nameCat);
+                                newCats = newCats + nameCat.ToString() + " - ";
+                            }
+
+                            TheNews.Add(new News
+                            {
+                                Id = id.ToString(),
+                                Date = newDate,
+                                Categories = newCats,
+                                Link = link.ToString(),
+                                Title = title.ToString(),
+                                Excerpt = excerpt.ToString(),
+                                Image = theImage2.ToString()
+                            });
                         }
-
-                        TheNews.Add(new News
-                        {
-                            Id = id.ToString(),
-                            Date = newDate,
-                            Categories = newCats,
-                            Link = link.ToString(),
-                            Title = title.ToString(),
-                            Excerpt = excerpt.ToString(),
-                            Image = theImage2.ToString()
-                        });
+                        // The spinner stops here and on each failure below, which also shows a "No hay
+                        // noticias" toast.
+                        mainActivityIndicator.IsRunning = false;
                     }
-                    // The spinner stops only on success. On failure it keeps running, and a "No
-                    // hay noticias" toast is shown.
-                    mainActivityIndicator.IsRunning = false;
+                    else
+                    {
+                        mainActivityIndicator.IsRunning = false;
+                        DependencyService.Get<IMessage>().LongAlert("No hay noticias");
+                    }
                 }
-                else
-                {
-                    DependencyService.Get<IMessage>().LongAlert("No hay noticias");
-                }
+            }
+            catch (Exception)
+            {
+                // No network, or a reply that is not the expected JSON: shown as no news.
+                mainActivityIndicator.IsRunning = false;
+                DependencyService.Get<IMessage>().LongAlert("No hay noticias");
             }
         }
 
@@ -268,13 +278,18 @@ namespace RaldeTro.Views
         }
 
         /// <summary>
-        /// Tapping the title first shows the interstitial. Navigation happens only in the close
-        /// handler.
+        /// Tapping the title first shows the interstitial, if one is loaded; then navigation
+        /// happens only in the close handler.
         /// </summary>
         private async void NewsLabel_TappedAsync(object sender, EventArgs e)
         {
             Label newsItem = (Label)sender;
 
+            if (!CrossMTAdmob.Current.IsInterstitialLoaded())
+            {
+                await Navigation.PushAsync(new NewsDetailPage(newsItem.ClassId));
+                return;
+            }
             CrossMTAdmob.Current.ShowInterstitial();
             EventHandler onClosed = null;
             // The handler unsubscribes itself, so each tap navigates at most once and handlers do

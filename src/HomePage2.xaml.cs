@@ -154,6 +154,7 @@ namespace RaldeTro.Views
                     catch (Exception ex)
                     {
                         //an unexpected error occured
+                        DependencyService.Get<IMessage>().LongAlert("Error");
                     }
                 };
                 Image image = new Image { Source = "whatsapp.png", HeightRequest = 60, WidthRequest = 60 };

@@ -157,6 +157,10 @@ namespace RaldeTro.Views
             }
             catch (Exception ex)
             {
+                // The page is asked for again on the next tap of the button brought back here.
+                counterPageNews = counterPageNews - 1;
+                mainActivityIndicator.IsRunning = false;
+                loadMore.IsVisible = true;
                 DependencyService.Get<IMessage>().LongAlert("Error: " + ex);
             }
         }
@@ -170,6 +174,12 @@ namespace RaldeTro.Views
         {
             var newsItem = e.Item as News;
 
+            // With no interstitial loaded, no close event would come: the article opens at once.
+            if (!MarcTron.Plugin.CrossMTAdmob.Current.IsInterstitialLoaded())
+            {
+                Navigation.PushAsync(new NewsDetailPage(newsItem.Link));
+                return;
+            }
             // Show an admob interstitial
             MarcTron.Plugin.CrossMTAdmob.Current.ShowInterstitial();
             // The handler unsubscribes itself on first call, so each tap opens the detail page

@@ -70,98 +70,108 @@ namespace RaldeTro.Views
         }
 
         /// <summary>
-        /// async void, so an exception here (network failure, missing JSON field) is not caught by
-        /// the caller, unlike loadMore_Clicked, which wraps its work in try/catch.
+        /// async void, so an exception here (network failure, missing JSON field) can't reach the
+        /// caller; like loadMore_Clicked, it wraps its work in try/catch.
         /// </summary>
         public async void GetNewsContent(string radio)
         {
             //GET REQUEST
             string url = App._apiUrl + "/api/mobile/getNewsContent?radio=" + radio;
 
-            HttpResponseMessage response;
-            // The response is read after the client is disposed; only the already-received content
-            // is used.
-            using (var client = new HttpClient())
+            try
             {
-                client.DefaultRequestHeaders.Add("X-API-KEY", App._ApiKey);
-                var request = new HttpRequestMessage(HttpMethod.Get, url);
-                response = await client.SendAsync(request);
-            }
-            var statusCode = response.StatusCode;
-            var responseBody = response.Content.ReadAsStringAsync().Result.ToString();
-            JToken status; JObject.Parse(responseBody).TryGetValue("status", out status);
-            JToken message; JObject.Parse(responseBody).TryGetValue("message", out message);
-
-            // Both the HTTP status and the body's "status" field must agree; "True" matches how a
-            // JSON true is turned into text.
-            if (statusCode.ToString() == "OK" && status.ToString() == "True")
-            {
-                JToken data;
-                JObject.Parse(responseBody).TryGetValue("data", out data);
-                JToken categoriesNews; JObject.Parse(data.ToString()).TryGetValue("categoriesNews", out categoriesNews);
-                JToken lastNews; JObject.Parse(data.ToString()).TryGetValue("lastNews", out lastNews);
-
-                foreach (JToken val in JArray.Parse(categoriesNews.ToString()))
+                HttpResponseMessage response;
+                // The response is read after the client is disposed; only the already-received content
+                // is used.
+                using (var client = new HttpClient())
                 {
-                    var item = (JObject)val;
-                    JToken id; JObject.Parse(item.ToString()).TryGetValue("id", out id);
-                    JToken name; JObject.Parse(item.ToString()).TryGetValue("name", out name);
-                    TheCategories.Add(new Categories()
-                    {
-                        Id = id.ToString(),
-                        Categoria = name.ToString()
-                    });
+                    client.DefaultRequestHeaders.Add("X-API-KEY", App._ApiKey);
+                    var request = new HttpRequestMessage(HttpMethod.Get, url);
+                    response = await client.SendAsync(request);
                 }
+                var statusCode = response.StatusCode;
+                var responseBody = response.Content.ReadAsStringAsync().Result.ToString();
+                JToken status; JObject.Parse(responseBody).TryGetValue("status", out status);
+                JToken message; JObject.Parse(responseBody).TryGetValue("message", out message);
 
-                foreach (JToken val in JArray.Parse(lastNews.ToString()))
+                // Both the HTTP status and the body's "status" field must agree; "True" matches how a
+                // JSON true is turned into text.
+                if (statusCode.ToString() == "OK" && status.ToString() == "True")
                 {
-                    var item = (JObject)val;
-                    JToken id; JObject.Parse(item.ToString()).TryGetValue("id", out id);
-                    JToken date; JObject.Parse(item.ToString()).TryGetValue("date", out date);
-                    JToken categories; JObject.Parse(item.ToString()).TryGetValue("categories", out categories);
-                    JToken link; JObject.Parse(item.ToString()).TryGetValue("link", out link);
-                    JToken title; JObject.Parse(item.ToString()).TryGetValue("title", out title);
-                    JToken excerpt; JObject.Parse(item.ToString()).TryGetValue("excerpt", out excerpt);
-                    JToken image; JObject.Parse(item.ToString()).TryGetValue("image", out image);
-                    // Each article must carry an "image" object with "source_url"; a missing one
-                    // makes image null and the next ToString call throws.
-                    JToken source_url; JObject.Parse(image.ToString()).TryGetValue("source_url", out source_url);
+                    JToken data;
+                    JObject.Parse(responseBody).TryGetValue("data", out data);
+                    JToken categoriesNews; JObject.Parse(data.ToString()).TryGetValue("categoriesNews", out categoriesNews);
+                    JToken lastNews; JObject.Parse(data.ToString()).TryGetValue("lastNews", out lastNews);
 
-                    // Parsed with the device culture, so the accepted date format depends on the
-                    // phone's settings.
-                    DateTime dateTime = Convert.ToDateTime(date.ToString());
-                    // Month name in Spanish, then day and year, e.g. 2021-03-05 becomes "marzo 05,
-                    // 2021".
-                    string newDate = dateTime.ToString("MMMM", new CultureInfo("es-ES")) + dateTime.ToString(" dd") + ", " + dateTime.ToString("yyyy");
-                    string arrayCategories = "";
-
-                    foreach (JToken val2 in JArray.Parse(categories.ToString()))
+                    foreach (JToken val in JArray.Parse(categoriesNews.ToString()))
                     {
-                        var item2 = (JObject)val2;
-                        JToken name; JObject.Parse(item2.ToString()).TryGetValue("name", out name);
-                        // Each name is followed by " - ", so two categories "A" and "B" give "A -
-                        // B - ", trailing separator included; no categories gives an empty string.
-                        arrayCategories = arrayCategories + name.ToString() + " - ";
+                        var item = (JObject)val;
+                        JToken id; JObject.Parse(item.ToString()).TryGetValue("id", out id);
+                        JToken name; JObject.Parse(item.ToString()).TryGetValue("name", out name);
+                        TheCategories.Add(new Categories()
+                        {
+                            Id = id.ToString(),
+                            Categoria = name.ToString()
+                        });
                     }
 
-                    TheNews.Add(new News()
+                    foreach (JToken val in JArray.Parse(lastNews.ToString()))
                     {
-                        Id = id.ToString(),
-                        Date = newDate,
-                        Categories = arrayCategories,
-                        Link = link.ToString(),
-                        Title = title.ToString(),
-                        Excerpt = excerpt.ToString(),
-                        Image = source_url.ToString()
-                    });
+                        var item = (JObject)val;
+                        JToken id; JObject.Parse(item.ToString()).TryGetValue("id", out id);
+                        JToken date; JObject.Parse(item.ToString()).TryGetValue("date", out date);
+                        JToken categories; JObject.Parse(item.ToString()).TryGetValue("categories", out categories);
+                        JToken link; JObject.Parse(item.ToString()).TryGetValue("link", out link);
+                        JToken title; JObject.Parse(item.ToString()).TryGetValue("title", out title);
+                        JToken excerpt; JObject.Parse(item.ToString()).TryGetValue("excerpt", out excerpt);
+                        JToken image; JObject.Parse(item.ToString()).TryGetValue("image", out image);
+                        // Each article must carry an "image" object with "source_url"; a missing one
+                        // makes image null and the next ToString call throws.
+                        JToken source_url; JObject.Parse(image.ToString()).TryGetValue("source_url", out source_url);
+
+                        // Parsed with the device culture, so the accepted date format depends on the
+                        // phone's settings.
+                        DateTime dateTime = Convert.ToDateTime(date.ToString());
+                        // Month name in Spanish, then day and year, e.g. 2021-03-05 becomes "marzo 05,
+                        // 2021".
+                        string newDate = dateTime.ToString("MMMM", new CultureInfo("es-ES")) + dateTime.ToString(" dd") + ", " + dateTime.ToString("yyyy");
+                        string arrayCategories = "";
+
+                        foreach (JToken val2 in JArray.Parse(categories.ToString()))
+                        {
+                            var item2 = (JObject)val2;
+                            JToken name; JObject.Parse(item2.ToString()).TryGetValue("name", out name);
+                            // Each name is followed by " - ", so two categories "A" and "B" give "A -
+                            // B - ", trailing separator included; no categories gives an empty string.
+                            arrayCategories = arrayCategories + name.ToString() + " - ";
+                        }
+
+                        TheNews.Add(new News()
+                        {
+                            Id = id.ToString(),
+                            Date = newDate,
+                            Categories = arrayCategories,
+                            Link = link.ToString(),
+                            Title = title.ToString(),
+                            Excerpt = excerpt.ToString(),
+                            Image = source_url.ToString()
+                        });
+                    }
+                    // The button appears only on success; on failure the spinner stops and "load
+                    // more" stays hidden.
+                    mainActivityIndicator.IsRunning = false;
+                    loadMore.IsVisible = true;
                 }
-                // The indicator stops and the button appears only on success; on failure the
-                // spinner keeps running and "load more" stays hidden.
-                mainActivityIndicator.IsRunning = false;
-                loadMore.IsVisible = true;
+                else
+                {
+                    mainActivityIndicator.IsRunning = false;
+                    DependencyService.Get<IMessage>().LongAlert("No hay noticias");
+                }
             }
-            else
+            catch (Exception)
             {
+                // No network, or a reply that is not the expected JSON: shown as no news.
+                mainActivityIndicator.IsRunning = false;
                 DependencyService.Get<IMessage>().LongAlert("No hay noticias");
             }
         }
@@ -172,8 +182,8 @@ namespace RaldeTro.Views
             {
                 loadMore.IsVisible = false;
                 mainActivityIndicator.IsRunning = true;
-                // Incremented before the request, so a failed page is not requested again on the
-                // next tap.
+                // Incremented before the request; an error puts it back, so the next tap asks for
+                // the same page again.
                 counterPageNews++;
 
                 //GET REQUEST
@@ -248,8 +258,10 @@ namespace RaldeTro.Views
             }
             catch (Exception ex)
             {
-                // Only shows the exception text; the button stays hidden and the indicator running
-                // after an error.
+                // Shows the exception text, stops the indicator and brings the button back to retry.
+                counterPageNews--;
+                mainActivityIndicator.IsRunning = false;
+                loadMore.IsVisible = true;
                 DependencyService.Get<IMessage>().LongAlert("Error: " + ex);
             }
         }
@@ -259,6 +271,12 @@ namespace RaldeTro.Views
             //Almancena valores instanciados desde listview
             var newsItem = e.Item as News;
 
+            // With no interstitial loaded, no close event would come: the article opens at once.
+            if (!CrossMTAdmob.Current.IsInterstitialLoaded())
+            {
+                await Navigation.PushAsync(new NewsDetailPage(newsItem.Link));
+                return;
+            }
             //reproduce Ads intersiticiales cargado previamente en OnAppearing()
             CrossMTAdmob.Current.ShowInterstitial();
             // Declared null first so the lambda can refer to itself and unsubscribe, ensuring one
@@ -272,8 +290,7 @@ namespace RaldeTro.Views
                 //Navega a la vista newsdetailpage
                 Navigation.PushAsync(new NewsDetailPage(newsItem.Link));
             };
-            // Navigation happens only when the interstitial closes; if no ad is shown and the
-            // close event never fires, the article is not opened.
+            // Navigation happens only when the interstitial closes.
             CrossMTAdmob.Current.OnInterstitialClosed += onInterstitialClosed;
 
         }

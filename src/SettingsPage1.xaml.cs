@@ -30,6 +30,8 @@ namespace RaldeTro.Views
 
         private void ReproduccionAutomaticaSwitch_Toggled(object sender, ToggledEventArgs e)
         {
+            // GetSettings showing the saved value is no change by the user.
+            if (e.Value == Preferences.Get("reproduccion_automatica", false)) return;
             if (e.Value)
             {
                 DependencyService.Get<IMessage>().LongAlert("- Se activó la reproducción automática -");
@@ -54,7 +56,7 @@ namespace RaldeTro.Views
             {
                 SwitchTemporizador.IsToggled = true;
                 DateTime tiempora = DateTime.Parse(tiempo_temporizador);
-                labelTemporizador.Text = "La aplicación se cerrará a las " + tiempora.ToString("hh:mm");
+                labelTemporizador.Text = "La aplicación se cerrará a las " + tiempora.ToString("HH:mm");
                 popupLoginView.IsVisible = false;
                 return;
             }
@@ -80,7 +82,7 @@ namespace RaldeTro.Views
 
             TiempoApagado = DateTime.Now.AddMinutes(Convert.ToInt32(parts[0]));
             TiempoApagado = TiempoApagado.AddSeconds(-TiempoApagado.Second);
-            labelTemporizador.Text = "La aplicación se cerrará a las " + TiempoApagado.ToString("hh:mm");
+            labelTemporizador.Text = "La aplicación se cerrará a las " + TiempoApagado.ToString("HH:mm");
             popupLoginView.IsVisible = false;
 
             Preferences.Set("temporizador", true);

@@ -58,20 +58,27 @@ namespace RaldeTro
 
         protected override void OnAppearing()
         {
-            myshell.Items.Clear();
+            base.OnAppearing();
         }
 
         public void showAdsToClose()
         {
             CrossMTAdmob.Current.LoadInterstitial(App._admob_intersticial);
 
-            CrossMTAdmob.Current.OnInterstitialLoaded += (object s, EventArgs args) => {
+            // Each handler removes itself, so another tap on "Salir" doesn't add a second one.
+            EventHandler onLoaded = null;
+            onLoaded = (object s, EventArgs args) => {
+                CrossMTAdmob.Current.OnInterstitialLoaded -= onLoaded;
                 CrossMTAdmob.Current.ShowInterstitial();
             };
+            CrossMTAdmob.Current.OnInterstitialLoaded += onLoaded;
 
-            CrossMTAdmob.Current.OnInterstitialClosed += (object s, EventArgs args) => {
+            EventHandler onClosed = null;
+            onClosed = (object s, EventArgs args) => {
+                CrossMTAdmob.Current.OnInterstitialClosed -= onClosed;
                 DependencyService.Get<ICloseApplication>().Close();
             };
+            CrossMTAdmob.Current.OnInterstitialClosed += onClosed;
         }
     }
 }

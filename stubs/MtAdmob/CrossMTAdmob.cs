@@ -27,6 +27,8 @@ namespace MarcTron.Plugin
             });
         }
 
+        public bool IsInterstitialLoaded() => _interstitialLoaded;
+
         public void ShowInterstitial()
         {
             if (!_interstitialLoaded)

@@ -1,6 +1,7 @@
 // Stand-in for the radio's web API (the real server can't be had here): a small working server on
 // 127.0.0.1 that serves radio-data.json (the radio's API key, news, categories and the song
-// now playing), re-read on each request, in the JSON shapes the app parses.
+// now playing), re-read on each request, in the JSON shapes the app parses. A data file it can't
+// read gets a plain-text error page (500), as a failing server's.
 using System;
 using System.IO;
 using System.Linq;
@@ -44,10 +45,13 @@ namespace RadioApi
                 HttpListenerContext context;
                 try { context = await _listener.GetContextAsync(); }
                 catch (Exception) { return; }
-                var (code, body) = Answer(context.Request);
-                var bytes = Encoding.UTF8.GetBytes(body.ToString());
+                int code;
+                string body, type = "application/json";
+                try { var (status, json) = Answer(context.Request); (code, body) = (status, json.ToString()); }
+                catch (Exception e) { (code, body, type) = (500, "Error interno del servidor: " + e.Message, "text/plain"); }
+                var bytes = Encoding.UTF8.GetBytes(body);
                 context.Response.StatusCode = code;
-                context.Response.ContentType = "application/json; charset=utf-8";
+                context.Response.ContentType = type + "; charset=utf-8";
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
             }

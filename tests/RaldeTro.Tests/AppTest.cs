@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using MarcTron.Plugin;
 using Phone;
 using RaldeTro;
 using Xunit;
@@ -22,6 +23,7 @@ namespace RaldeTro.Tests
         readonly TextWriter _console = Console.Out;
         readonly StringWriter _output = new StringWriter();
         readonly string _preferences = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+        readonly string _dataFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 
         protected PhoneHost Phone { get; private set; }
 
@@ -32,6 +34,21 @@ namespace RaldeTro.Tests
         }
 
         protected PhoneHost Start(string dataFile = null) => Phone = PhoneHost.Start(dataFile);
+
+        /// <summary>A radio API data file of the test's own, with this text.</summary>
+        protected string DataFile(string text)
+        {
+            File.WriteAllText(_dataFile, text);
+            return _dataFile;
+        }
+
+        /// <summary>The loaded interstitial is shown and closed elsewhere, so none is loaded.</summary>
+        protected void UseUpInterstitial()
+        {
+            CrossMTAdmob.Current.ShowInterstitial();
+            Phone.Loop.RunUntilIdle();
+            Output();
+        }
 
         /// <summary>What the phone printed since the last call.</summary>
         protected string Output()
@@ -49,6 +66,7 @@ namespace RaldeTro.Tests
                 setting.Key.SetValue(null, setting.Value);
             Environment.SetEnvironmentVariable("PHONE_OFFLINE", null);
             File.Delete(_preferences);
+            File.Delete(_dataFile);
         }
     }
 }

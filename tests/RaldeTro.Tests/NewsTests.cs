@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using RaldeTro.Views;
 using Xamarin.Forms;
@@ -47,6 +49,11 @@ namespace RaldeTro.Tests
 
             Assert.Equal(2, phone.CurrentPage.Navigation.NavigationStack.Count);
             Assert.Contains("<web https://noticias.raldetro.example/?p=102>", phone.Render());
+            phone.Back();
+            UseUpInterstitial();
+            phone.Tap("Festival de teatro llega a la ciudad");
+            Assert.Contains("<web " + Article103 + ">", phone.Render());
+            Assert.DoesNotContain("[anuncio]", Output());
         }
 
         [Fact]
@@ -80,6 +87,11 @@ namespace RaldeTro.Tests
 
             Assert.Contains("[anuncio] intersticial mostrado y cerrado", Output());
             Assert.Contains("<web " + Article103 + ">", phone.Render());
+            phone.Back();
+            UseUpInterstitial();
+            phone.Tap("El club local gana el clásico del fin de semana");
+            Assert.Contains("<web https://noticias.raldetro.example/?p=102>", phone.Render());
+            Assert.DoesNotContain("[anuncio]", Output());
         }
 
         [Fact]
@@ -98,6 +110,10 @@ namespace RaldeTro.Tests
 
             Assert.Contains("<web https://noticias.raldetro.example/?p=106>", phone.Render());
             Assert.Equal(3, phone.CurrentPage.Navigation.NavigationStack.Count);
+            phone.Back();
+            UseUpInterstitial();
+            phone.Tap("La selección juvenil clasifica al torneo regional");
+            Assert.Equal(3, phone.CurrentPage.Navigation.NavigationStack.Count);
         }
 
         [Fact]
@@ -114,7 +130,7 @@ namespace RaldeTro.Tests
         }
 
         [Fact]
-        public void RefusedApiKey_ShowsNoNewsAndKeepsTheSpinner()
+        public void RefusedApiKey_ShowsNoNewsAndStopsTheSpinner()
         {
             App._ApiKey = "clave-equivocada";
 
@@ -122,10 +138,48 @@ namespace RaldeTro.Tests
 
             Assert.Contains("[toast] No hay noticias", Output());
             Assert.Empty(HomePage1.TheNews);
-            Assert.Contains("(cargando…)", phone.Render());
+            Assert.DoesNotContain("(cargando…)", phone.Render());
             phone.OpenFlyoutItem("Noticias");
             Assert.Empty(NewsPage.TheNews);
             Assert.DoesNotContain("Cargar más", phone.Render());
+            Assert.DoesNotContain("(cargando…)", phone.Render());
+        }
+
+        [Fact]
+        public void ServerErrorPage_AtStart_ShowsNoNewsWithoutClosing()
+        {
+            var data = DataFile("{");
+
+            var phone = Start(data);
+
+            Assert.Contains("[toast] No hay noticias", Output());
+            Assert.DoesNotContain("(cargando…)", phone.Render());
+            phone.OpenFlyoutItem("Noticias");
+            Assert.Empty(NewsPage.TheNews);
+            Assert.DoesNotContain("(cargando…)", phone.Render());
+        }
+
+        [Fact]
+        public void ServerErrorPage_LoadMoreComesBackAndAsksForTheSamePage()
+        {
+            var good = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "radio-data.json"));
+            var data = DataFile(good);
+            var phone = Start(data);
+            phone.OpenFlyoutItem("Noticias");
+
+            File.WriteAllText(data, "{");
+            phone.Tap("- Cargar más -");
+            Assert.Contains("[toast] Error: ", Output());
+            File.WriteAllText(data, good);
+            phone.Tap("- Cargar más -");
+            Assert.Equal("105", NewsPage.TheNews[4].Id);
+
+            File.WriteAllText(data, "{");
+            phone.Tap("Deportes");
+            Assert.DoesNotContain("(cargando…)", phone.Render());
+            File.WriteAllText(data, good);
+            phone.Tap("- Cargar más -");
+            Assert.Equal(new[] { "102", "106", "110" }, NewsCategoryPage.TheNews.Select(n => n.Id));
         }
     }
 }

@@ -76,7 +76,7 @@ namespace RaldeTro.Tests
             var time = DateTime.Parse(Preferences.Get("tiempo_temporizador", ""));
             Assert.True(Preferences.Get("temporizador", false));
             Assert.InRange((time - DateTime.Now).TotalMinutes, 14, 15);
-            Assert.Contains("La aplicación se cerrará a las " + time.ToString("hh:mm"), phone.Render());
+            Assert.Contains("La aplicación se cerrará a las " + time.ToString("HH:mm"), phone.Render());
 
             phone.Tap("SwitchTemporizador");
             Assert.Contains("[alerta] Estado Temporizador: El temporizador se ha desactivado [OK]", Output());

@@ -15,6 +15,7 @@ namespace RaldeTro.Tests
             var phone = Start();
 
             var shell = Assert.IsType<AppShell>(phone.App.MainPage);
+            shell.SendAppearing();
             var items = shell.Items.OfType<FlyoutItemIconFont>()
                 .Select(i => (i.Title, i.Items[0].Items[0].ContentTemplate.CreateContent().GetType().Name, ((int)i.IconGlyph[0]).ToString("x")));
             Assert.Equal(App._menus_app.Select(m => (m.Label, m.Pagina, m.Icono)), items);
