@@ -15,21 +15,19 @@ namespace RaldeTro
 
             myshell.Items.Clear();
 
-            FlyoutItemIconFont new_itemflyout = new FlyoutItemIconFont();
             MenuItem itemmenu;
 
             foreach (Menus menuapp in App._menus_app)
             {
-                Type type_page = System.Type.GetType(string.Format("RaldeTro.Views.{0}", menuapp.Pagina));
+                Type type_page = Type.GetType(string.Format("RaldeTro.Views.{0}", menuapp.Pagina));
                 Page new_page = Activator.CreateInstance(type_page) as Page;
 
-                string glyphCodeToChar = menuapp.Icono;
-                string convertHexToChar = string.Concat((char)Convert.ToInt32(glyphCodeToChar, 16));
+                string iconGlyph = string.Concat((char)Convert.ToInt32(menuapp.Icono, 16));
 
-                FlyoutItemIconFont New_FlyoutItemIconFont = new FlyoutItemIconFont
+                FlyoutItemIconFont flyoutItem = new FlyoutItemIconFont
                 {
                     Title = menuapp.Label,
-                    IconGlyph = convertHexToChar,
+                    IconGlyph = iconGlyph,
                     Items =
                         {
                             new ShellContent
@@ -40,9 +38,7 @@ namespace RaldeTro
                         }
                 };
 
-                new_itemflyout = New_FlyoutItemIconFont;
-
-                myshell.Items.Add(new_itemflyout);
+                myshell.Items.Add(flyoutItem);
             }
 
             
