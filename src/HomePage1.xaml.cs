@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using System.Runtime.Serialization.Json;
 using Newtonsoft.Json.Linq;
 using System.Globalization;
 using Plugin.FirebasePushNotification;
@@ -100,51 +99,48 @@ namespace RaldeTro.Views
             string apiUrl = App._apiUrl + "/api/mobile/getNewsContent?radio=" + radio;
 
             HttpStatusCode statusCode;
-            var request = new HttpRequestMessage(HttpMethod.Get, apiUrl);
 
             try
             {
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.DefaultRequestHeaders.Add("X-API-KEY", App._ApiKey);
-                    request = new HttpRequestMessage(HttpMethod.Get, apiUrl);
+                    var request = new HttpRequestMessage(HttpMethod.Get, apiUrl);
                     var response = await httpClient.SendAsync(request);
 
                     statusCode = response.StatusCode;
-                    var supString = response.Content.ReadAsStringAsync().Result;
+                    var responseBody = response.Content.ReadAsStringAsync().Result;
                     JToken status;
-                    JObject.Parse(supString).TryGetValue("status", out status);
-                    JToken message;
-                    JObject.Parse(supString).TryGetValue("message", out message);
+                    JObject.Parse(responseBody).TryGetValue("status", out status);
 
                     // Success needs both HTTP 200 and a JSON "status" of true. JToken renders a
                     // boolean true as "True".
                     if (statusCode.ToString() == "OK" && status.ToString() == "True")
                     {
                         JToken data;
-                        JObject.Parse(supString).TryGetValue("data", out data);
+                        JObject.Parse(responseBody).TryGetValue("data", out data);
 
-                        JToken stuff;
-                        JObject.Parse(data.ToString()).TryGetValue("lastNews", out stuff);
+                        JToken lastNews;
+                        JObject.Parse(data.ToString()).TryGetValue("lastNews", out lastNews);
 
-                        foreach (JObject obStuff in JArray.Parse(stuff.ToString()))
+                        foreach (JObject item in JArray.Parse(lastNews.ToString()))
                         {
                             JToken id;
-                            JObject.Parse(obStuff.ToString()).TryGetValue("id", out id);
+                            JObject.Parse(item.ToString()).TryGetValue("id", out id);
                             JToken date;
-                            JObject.Parse(obStuff.ToString()).TryGetValue("date", out date);
+                            JObject.Parse(item.ToString()).TryGetValue("date", out date);
                             JToken categories;
-                            JObject.Parse(obStuff.ToString()).TryGetValue("categories", out categories);
+                            JObject.Parse(item.ToString()).TryGetValue("categories", out categories);
                             JToken link;
-                            JObject.Parse(obStuff.ToString()).TryGetValue("link", out link);
+                            JObject.Parse(item.ToString()).TryGetValue("link", out link);
                             JToken title;
-                            JObject.Parse(obStuff.ToString()).TryGetValue("title", out title);
+                            JObject.Parse(item.ToString()).TryGetValue("title", out title);
                             JToken excerpt;
-                            JObject.Parse(obStuff.ToString()).TryGetValue("excerpt", out excerpt);
-                            JToken theImage;
-                            JObject.Parse(obStuff.ToString()).TryGetValue("image", out theImage);
-                            JToken theImage2;
-                            JObject.Parse(theImage.ToString()).TryGetValue("source_url", out theImage2);
+                            JObject.Parse(item.ToString()).TryGetValue("excerpt", out excerpt);
+                            JToken image;
+                            JObject.Parse(item.ToString()).TryGetValue("image", out image);
+                            JToken source_url;
+                            JObject.Parse(image.ToString()).TryGetValue("source_url", out source_url);
 
 
                             var theDate = Convert.ToDateTime(date.ToString());
@@ -171,7 +167,7 @@ namespace RaldeTro.Views
                                 Link = link.ToString(),
                                 Title = title.ToString(),
                                 Excerpt = excerpt.ToString(),
-                                Image = theImage2.ToString()
+                                Image = source_url.ToString()
                             });
                         }
                         // The spinner stops here and on each failure below, which also shows a "No hay
