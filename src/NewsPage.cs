@@ -90,9 +90,8 @@ namespace RaldeTro.Views
                     response = await client.SendAsync(request);
                 }
                 var statusCode = response.StatusCode;
-                var responseBody = response.Content.ReadAsStringAsync().Result.ToString();
+                var responseBody = response.Content.ReadAsStringAsync().Result;
                 JToken status; JObject.Parse(responseBody).TryGetValue("status", out status);
-                JToken message; JObject.Parse(responseBody).TryGetValue("message", out message);
 
                 // Both the HTTP status and the body's "status" field must agree; "True" matches how a
                 // JSON true is turned into text.
@@ -103,9 +102,8 @@ namespace RaldeTro.Views
                     JToken categoriesNews; JObject.Parse(data.ToString()).TryGetValue("categoriesNews", out categoriesNews);
                     JToken lastNews; JObject.Parse(data.ToString()).TryGetValue("lastNews", out lastNews);
 
-                    foreach (JToken val in JArray.Parse(categoriesNews.ToString()))
+                    foreach (JToken item in JArray.Parse(categoriesNews.ToString()))
                     {
-                        var item = (JObject)val;
                         JToken id; JObject.Parse(item.ToString()).TryGetValue("id", out id);
                         JToken name; JObject.Parse(item.ToString()).TryGetValue("name", out name);
                         TheCategories.Add(new Categories()
@@ -115,9 +113,8 @@ namespace RaldeTro.Views
                         });
                     }
 
-                    foreach (JToken val in JArray.Parse(lastNews.ToString()))
+                    foreach (JToken item in JArray.Parse(lastNews.ToString()))
                     {
-                        var item = (JObject)val;
                         JToken id; JObject.Parse(item.ToString()).TryGetValue("id", out id);
                         JToken date; JObject.Parse(item.ToString()).TryGetValue("date", out date);
                         JToken categories; JObject.Parse(item.ToString()).TryGetValue("categories", out categories);
@@ -137,9 +134,8 @@ namespace RaldeTro.Views
                         string newDate = dateTime.ToString("MMMM", new CultureInfo("es-ES")) + dateTime.ToString(" dd") + ", " + dateTime.ToString("yyyy");
                         string arrayCategories = "";
 
-                        foreach (JToken val2 in JArray.Parse(categories.ToString()))
+                        foreach (JToken item2 in JArray.Parse(categories.ToString()))
                         {
-                            var item2 = (JObject)val2;
                             JToken name; JObject.Parse(item2.ToString()).TryGetValue("name", out name);
                             // Each name is followed by " - ", so two categories "A" and "B" give "A -
                             // B - ", trailing separator included; no categories gives an empty string.
@@ -197,9 +193,8 @@ namespace RaldeTro.Views
                     response = await client.SendAsync(request);
                 }
                 var statusCode = response.StatusCode;
-                var responseBody = response.Content.ReadAsStringAsync().Result.ToString();
+                var responseBody = response.Content.ReadAsStringAsync().Result;
                 JToken status; JObject.Parse(responseBody).TryGetValue("status", out status);
-                JToken message; JObject.Parse(responseBody).TryGetValue("message", out message);
 
                 // Validar la respuesta 
                 if (statusCode.ToString() == "OK" && status.ToString() == "True")
@@ -208,9 +203,8 @@ namespace RaldeTro.Views
                     JObject.Parse(responseBody).TryGetValue("data", out data);
                     JToken moreNews; JObject.Parse(data.ToString()).TryGetValue("moreNews", out moreNews);
 
-                    foreach (JToken val in JArray.Parse(moreNews.ToString()))
+                    foreach (JToken item in JArray.Parse(moreNews.ToString()))
                     {
-                        var item = (JObject)val;
                         JToken id; JObject.Parse(item.ToString()).TryGetValue("id", out id);
                         JToken date; JObject.Parse(item.ToString()).TryGetValue("date", out date);
                         JToken categories; JObject.Parse(item.ToString()).TryGetValue("categories", out categories);
@@ -224,9 +218,8 @@ namespace RaldeTro.Views
                         string newDate = dateTime.ToString("MMMM", new CultureInfo("es-ES")) + dateTime.ToString(" dd") + ", " + dateTime.ToString("yyyy");
                         string arrayCategories = "";
 
-                        foreach (JToken val2 in JArray.Parse(categories.ToString()))
+                        foreach (JToken item2 in JArray.Parse(categories.ToString()))
                         {
-                            var item2 = (JObject)val2;
                             JToken name; JObject.Parse(item2.ToString()).TryGetValue("name", out name);
                             arrayCategories = arrayCategories + name.ToString() + " - ";
                         }
