@@ -92,42 +92,38 @@ namespace RaldeTro.Views
                 var statuscode = responseMessage.StatusCode;
                 var result = responseMessage.Content.ReadAsStringAsync().Result;
                 JObject.Parse(result).TryGetValue("status", out var status);
-                JObject.Parse(result).TryGetValue("message", out var message);
 
                 // A page counts as loaded only when the HTTP status is OK and the body's "status"
                 // reads True. Anything else is treated as the end of the list.
                 if (statuscode.ToString() == "OK" && status.ToString() == "True")
                 {
                     JObject.Parse(result).TryGetValue("data", out var data);
-                    JObject.Parse(data.ToString()).TryGetValue("moreNews", out var newsx);
-                    foreach (var item in JArray.Parse(newsx.ToString()))
+                    JObject.Parse(data.ToString()).TryGetValue("moreNews", out var moreNews);
+                    foreach (var item in JArray.Parse(moreNews.ToString()))
                     {
-                        JObject j = (JObject)item;
-
-                        JObject.Parse(j.ToString()).TryGetValue("id", out var _id);
-                        JObject.Parse(j.ToString()).TryGetValue("date", out var _date);
-                        JObject.Parse(j.ToString()).TryGetValue("categories", out var _categories);
-                        JObject.Parse(j.ToString()).TryGetValue("link", out var _link);
-                        JObject.Parse(j.ToString()).TryGetValue("title", out var _title);
-                        JObject.Parse(j.ToString()).TryGetValue("excerpt", out var _excerpt);
-                        JObject.Parse(j.ToString()).TryGetValue("image", out var _image);
+                        JObject.Parse(item.ToString()).TryGetValue("id", out var _id);
+                        JObject.Parse(item.ToString()).TryGetValue("date", out var _date);
+                        JObject.Parse(item.ToString()).TryGetValue("categories", out var _categories);
+                        JObject.Parse(item.ToString()).TryGetValue("link", out var _link);
+                        JObject.Parse(item.ToString()).TryGetValue("title", out var _title);
+                        JObject.Parse(item.ToString()).TryGetValue("excerpt", out var _excerpt);
+                        JObject.Parse(item.ToString()).TryGetValue("image", out var _image);
                         // Each item's "image" must be an object carrying "source_url", or parsing
                         // it throws and the whole load falls into the catch.
                         JObject.Parse(_image.ToString()).TryGetValue("source_url", out var _sourceurl);
 
-                        DateTime _date2 = Convert.ToDateTime(_date.ToString());
-                        System.Globalization.CultureInfo m_CurCulture = new System.Globalization.CultureInfo("es-ES");
+                        DateTime dateTime = Convert.ToDateTime(_date.ToString());
                         // The month name comes from es-ES, followed by the two-digit day and the
                         // year, as in "marzo 05, 2024".
-                        string formatedDate = _date2.ToString("MMMM", m_CurCulture) + _date2.ToString(" dd") + ", " + _date2.ToString("yyyy");
+                        string formatedDate = dateTime.ToString("MMMM", new System.Globalization.CultureInfo("es-ES")) + dateTime.ToString(" dd") + ", " + dateTime.ToString("yyyy");
 
                         string cats = "";
                         foreach (var item2 in JArray.Parse(_categories.ToString()))
                         {
-                            JObject.Parse(((JObject)item2).ToString()).TryGetValue("name", out var _categories2);
+                            JObject.Parse(item2.ToString()).TryGetValue("name", out var _name);
                             // Every name gets a trailing separator, so two categories render as "A
                             // - B - ".
-                            cats += _categories2.ToString() + " - ";
+                            cats += _name.ToString() + " - ";
                         }
 
                         TheNews.Add(new News
