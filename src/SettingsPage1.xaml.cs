@@ -24,7 +24,7 @@ namespace RaldeTro.Views
             }
             else
             {
-                popupLoginView.IsVisible = true;
+                popupTemporizadorView.IsVisible = true;
             }
         }
 
@@ -55,9 +55,9 @@ namespace RaldeTro.Views
             if (temporizador == true)
             {
                 SwitchTemporizador.IsToggled = true;
-                DateTime tiempora = DateTime.Parse(tiempo_temporizador);
-                labelTemporizador.Text = "La aplicación se cerrará a las " + tiempora.ToString("HH:mm");
-                popupLoginView.IsVisible = false;
+                DateTime horaCierre = DateTime.Parse(tiempo_temporizador);
+                labelTemporizador.Text = "La aplicación se cerrará a las " + horaCierre.ToString("HH:mm");
+                popupTemporizadorView.IsVisible = false;
                 return;
             }
 
@@ -70,7 +70,7 @@ namespace RaldeTro.Views
             PickerTemporizador.SelectedIndex = -1;
             Preferences.Set("temporizador", false);
             Preferences.Set("tiempo_temporizador", "2000-01-01");
-            popupLoginView.IsVisible = false;
+            popupTemporizadorView.IsVisible = false;
         }
 
         private void ConfirmarButton_Clicked(object sender, EventArgs e)
@@ -83,7 +83,7 @@ namespace RaldeTro.Views
             TiempoApagado = DateTime.Now.AddMinutes(Convert.ToInt32(parts[0]));
             TiempoApagado = TiempoApagado.AddSeconds(-TiempoApagado.Second);
             labelTemporizador.Text = "La aplicación se cerrará a las " + TiempoApagado.ToString("HH:mm");
-            popupLoginView.IsVisible = false;
+            popupTemporizadorView.IsVisible = false;
 
             Preferences.Set("temporizador", true);
             Preferences.Set("tiempo_temporizador", TiempoApagado.ToString());
