@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using RaldeTro.Views;
 using Xamarin.Essentials;
 using MarcTron.Plugin;
 
@@ -122,15 +121,15 @@ namespace RaldeTro.Views
                         // no dialer, then anything else.
                         PhoneDialer.Open(App._telefono);
                     }
-                    catch (ArgumentNullException anEx)
+                    catch (ArgumentNullException)
                     {
                         DependencyService.Get<IMessage>().LongAlert("Número telefónico no Válido");
                     }
-                    catch (Xamarin.Essentials.FeatureNotSupportedException ex)
+                    catch (Xamarin.Essentials.FeatureNotSupportedException)
                     {
                         DependencyService.Get<IMessage>().LongAlert("No se detectó un marcador telefónico en este dispositivpo");
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         DependencyService.Get<IMessage>().LongAlert("Error");
                     }
@@ -151,7 +150,7 @@ namespace RaldeTro.Views
                         // symbols goes into the link unescaped.
                         await Launcher.OpenAsync("https://api.whatsapp.com/send?phone=" + App._whatsapp + "&text=Hola%20amigos%20de%20" + App._titulo_app + "!%20Me%20gustar%C3%ADa%20...");
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         //an unexpected error occured
                         DependencyService.Get<IMessage>().LongAlert("Error");
